@@ -60,7 +60,7 @@ namespace ScriptUpdater
             {
                 Console.Error.WriteLine(
                     "Too few arguments provided to ScriptUpdater. Expected {0} (source extension, unity editor path, output path, configuration sources regex filter, file path mapping path and response file path ) got {1} ({2})",
-                    LastValidArgumenIndex - 1, args.Length, string.Join(",", args));
+                    LastValidArgumenIndex, args.Length, string.Join(",", args));
                 return ReturnValues.InvalidCommandLineArguments;
             }
 
