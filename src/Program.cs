@@ -66,9 +66,9 @@ namespace ScriptUpdater
 
             // Parsing, the regex and updater selection run outside the try below, so their
             // exceptions are not turned into InternalError.
-            CompilerResponseFile responseFile =
-                CompilerResponseFileParser.Parse(new StreamReader(
-                    args[ResponseFileArgumentIndex].Unquote()));
+            CompilerResponseFile responseFile;
+            using (var reader = new StreamReader(args[ResponseFileArgumentIndex].Unquote()))
+                responseFile = CompilerResponseFileParser.Parse(reader);
             var configProvider = ConfigurationProviderFor(responseFile,
                                                           new Regex(
                                                               args[ConfigurationSourcesFilterArgumentIndex].Unquote(),
@@ -163,7 +163,7 @@ namespace ScriptUpdater
         {
             Stopwatch t1 = new Stopwatch();
             t1.Start();
-            var defaultReferencedUnityAssemblies = DefaultUniqueAssemblies(unityDataPath, responseFile.References);
+            var defaultReferencedUnityAssemblies = DefaultUniqueAssemblies(unityDataPath, responseFile.References.Select(r => r.Unquote()));
             // The response file's references are unquoted here after concatenation. The added
             // default paths carry no quotes, so unquoting them leaves them as they are.
             var allReferencedAssemblies = responseFile.References.Concat(defaultReferencedUnityAssemblies).Select(ap => ap.Unquote());
