@@ -26,7 +26,7 @@ namespace ScriptUpdater
         /// Equals the number of positional arguments (indices 0 to 5), so any call with fewer than
         /// six arguments is rejected below.
         /// </summary>
-        const byte LastValidArgumenIndex = ResponseFileArgumentIndex + 1;
+        const byte LastValidArgumentIndex = ResponseFileArgumentIndex + 1;
 
         /// <summary>
         /// Exit codes are kept within a byte so they survive platforms that truncate process exit
@@ -56,11 +56,11 @@ namespace ScriptUpdater
                 return 0;
             }
 
-            if (args.Length < LastValidArgumenIndex)
+            if (args.Length < LastValidArgumentIndex)
             {
                 Console.Error.WriteLine(
                     "Too few arguments provided to ScriptUpdater. Expected {0} (source extension, unity editor path, output path, configuration sources regex filter, file path mapping path and response file path ) got {1} ({2})",
-                    LastValidArgumenIndex, args.Length, string.Join(",", args));
+                    LastValidArgumentIndex, args.Length, string.Join(",", args));
                 return ReturnValues.InvalidCommandLineArguments;
             }
 
