@@ -53,7 +53,7 @@ namespace ScriptUpdater
             if (args.Length == 2 && args[0] == "--dump-config")
             {
                 DumpConfiguration(args[1]);
-                return 0;
+                return ReturnValues.Success;
             }
 
             if (args.Length < LastValidArgumentIndex)
