@@ -120,13 +120,13 @@ namespace ScriptUpdater
             }
             var invalidConfigs = resultValidator.InvalidEntries;
             Console.WriteLine("{0} invalid configuration found:", invalidConfigs.Count());
-            var saveColor = Console.ForegroundColor;
+            var savedColor = Console.ForegroundColor;
             Console.ForegroundColor = ConsoleColor.Yellow;
             foreach (var invalidEntry in invalidConfigs)
             {
                 Console.WriteLine(invalidEntry);
             }
-            Console.ForegroundColor = saveColor;
+            Console.ForegroundColor = savedColor;
             // A failed check exits with the negated count, so three invalid entries give -3. This
             // keeps it apart from the positive codes in ReturnValues.
             return - invalidConfigs.Count();
