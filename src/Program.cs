@@ -161,8 +161,8 @@ namespace ScriptUpdater
 
         static int UpdateLanguage(IScriptUpdater updater, CompilerResponseFile responseFile, string unityDataPath, string pathMappingFilePath, string outputPath = "")
         {
-            Stopwatch t1 = new Stopwatch();
-            t1.Start();
+            Stopwatch timer = new Stopwatch();
+            timer.Start();
             var defaultReferencedUnityAssemblies = DefaultUniqueAssemblies(unityDataPath, responseFile.References.Select(r => r.Unquote()));
             // The response file's references are unquoted here after concatenation. The added
             // default paths carry no quotes, so unquoting them leaves them as they are.
@@ -172,9 +172,9 @@ namespace ScriptUpdater
                     responseFile.SourceFiles.Select(
                         source => SourceFile.For(source.Unquote())).
                         ToArray(), new UpdaterParameters(responseFile.Defines, allReferencedAssemblies));
-            t1.Stop();
+            timer.Stop();
 
-            return SaveUpdatedSourcesAndReportTiming(output, outputPath, pathMappingFilePath, t1.ElapsedMilliseconds, responseFile.SourceFiles.Count());
+            return SaveUpdatedSourcesAndReportTiming(output, outputPath, pathMappingFilePath, timer.ElapsedMilliseconds, responseFile.SourceFiles.Count());
         }
 
         static IEnumerable<string> DefaultUniqueAssemblies(string unityDataPath, IEnumerable<string> referencedAssemblies)
@@ -199,12 +199,12 @@ namespace ScriptUpdater
         /// </summary>
         static int SaveUpdatedSourcesAndReportTiming(IEnumerable<SourceFile> files, string outputPath, string pathMappingFilePath, long timeToUpdate, int totalFileCount)
         {
-            Stopwatch t1 = new Stopwatch();
-            t1.Start();
+            Stopwatch timer = new Stopwatch();
+            timer.Start();
             int returnStatus = SaveUpdatedSources(files, outputPath, pathMappingFilePath);
-            t1.Stop();
+            timer.Stop();
 
-            LogTimings(timeToUpdate, t1.ElapsedMilliseconds, files, totalFileCount);
+            LogTimings(timeToUpdate, timer.ElapsedMilliseconds, files, totalFileCount);
 
             return returnStatus;
         }
